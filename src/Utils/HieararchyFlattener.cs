@@ -91,7 +91,7 @@ namespace Utils
                     {
                         if (collector != null)
                         {
-                            collector(o, os, ref output);
+                            collector(o, os, null, ref output);
                         } // if
 
                         process(os, collector, ref output);
