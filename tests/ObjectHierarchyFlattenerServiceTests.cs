@@ -20,6 +20,20 @@ namespace Utils.Tests
             public EventHandler Changed;
         }
 
+        private class Holder
+        {
+            private Node held = new Node();
+
+            public Node Held
+            {
+                get { return held; }
+            }
+        }
+
+        private class DerivedHolder : Holder
+        {
+        }
+
         private class PropertyBase
         {
             private int Hidden { get; set; }
@@ -46,6 +60,14 @@ namespace Utils.Tests
 
             Assert.Equal(new object[] { a, b, c }, _Service.Flatten(a));
             Assert.Empty(_Service.Flatten(null));
+        }
+
+        [Fact]
+        public void FlattenWalksPrivateFieldsOfBaseTypes()
+        {
+            var holder = new DerivedHolder();
+
+            Assert.Contains(holder.Held, _Service.Flatten(holder));
         }
 
         [Fact]

@@ -155,8 +155,8 @@ namespace Utils
             {
                 FieldInfoLookup[t] = new List<FieldInfo>();
                 var typeForInspection = t;
-                // Runs once: the loop variable is set to null at its end, so base types are not
-                // walked here and only fields returned for the type itself are cached.
+                // Walks the type and each base type up to object, so private fields of base types
+                // are cached too; fields that several levels return can appear more than once.
                 while (typeForInspection != null)
                 {
                     // grab all the fields
@@ -173,7 +173,7 @@ namespace Utils
                         FieldInfoLookup[t].Add(fi);
                     } // for
 
-                    typeForInspection = null;
+                    typeForInspection = typeForInspection.BaseType;
                 }
             } // if
         }
