@@ -121,6 +121,9 @@ namespace Utils.Tests
             _Service.FieldInfoLookup = lookup;
 
             Assert.Equal(new object[] { a, b }, _Service.Flatten(a));
+            object output = null;
+            Assert.Equal(new object[] { a, b }, _Service.Flatten(a, null, ref output));
+            Assert.Same(lookup, _Service.FieldInfoLookup);
         }
     }
 }

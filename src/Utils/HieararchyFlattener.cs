@@ -49,9 +49,10 @@ namespace Utils
 
         public object[] Flatten(object o, delMetadataCollector collector, ref object output)
         {
-            // This overload always starts with an empty field cache, dropping any lookup set from
-            // outside.
-            FieldInfoLookup = new Dictionary<Type, List<FieldInfo>>();
+            if (FieldInfoLookup == null)
+            {
+                FieldInfoLookup = new Dictionary<Type, List<FieldInfo>>();
+            } // if
             _FlattenedList = new List<object>();
             _ExtendedFlattenedList = new List<ExtendMetadata>();
             process(o, collector, ref output);
