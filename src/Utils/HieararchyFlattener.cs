@@ -188,7 +188,7 @@ namespace Utils
             // can appear more than once.
             while (typeForInspection != null)
             {
-                // grab all the fields
+                // grab all the properties
                 var propertiesFromType = typeForInspection.GetProperties(TraceFields);
 
                 for (int i = 0; i < propertiesFromType.Length; i++)
